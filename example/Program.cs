@@ -1,4 +1,4 @@
-// The start: a creature walks in on a player drawing a bow; what Odin does is printed as it happens.
+// The start: a creature walks in on a player drawing a bow; Odin's doings are printed.
 
 Scene.Build(args.Length > 0 ? args[0] : "Skeleton", 20f);
 string last = null;

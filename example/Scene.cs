@@ -37,7 +37,7 @@ public static class Scene
         Make("BepInEx_Manager").AddComponent<Plugin>();
     }
 
-    // A frame of 1/30 s, passing the Attack button on as the game's controller does.
+    // A frame of 1/30 s, the Attack button passed on as the game's does.
     public static void Frame()
     {
         Time.Frame(1f / 30f);

@@ -16,7 +16,7 @@ internal class SecondHand : MonoBehaviour
     // By HitData.DamageModifier, in the game's order.
     private static readonly float[] Factors = { 1f, 0.5f, 1.5f, 0f, 0f, 0.25f, 2f, 0.75f, 1.25f };
 
-    /// <summary>Set while the Attack button, held for the bow's draw, mustn't become a swing.</summary>
+    /// <summary>Set while the Attack button held for the draw mustn't swing.</summary>
     public bool HoldBackAttack { get; private set; }
 
     private OdinLine _line;

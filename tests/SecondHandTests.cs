@@ -4,7 +4,7 @@ using OdinsSecondHand;
 using UnityEngine;
 using Xunit;
 
-// One class: the game's state is static, so the tests run one at a time.
+// One class, run in turn: the game's state is static.
 public class SecondHandTests
 {
     // The creature's centre: its edge is 0.5 m nearer.
@@ -39,7 +39,7 @@ public class SecondHandTests
         Assert.Equal("Bronze sword", SwapFor(creature: "Abomination"));
         Assert.Equal("Bronze sword", SwapFor(() => Plugin.PreferredWeapon.Value = "Flint knife, swordbronze ,Iron mace"));
         Assert.Equal("Bronze sword", SwapFor(() => Plugin.Exclude.Value = "iron MACE"));
-        Assert.Equal("Fine bow", SwapFor(() => Plugin.SwapDistance.Value = 0f, distance: 3.6f));   // the mace's reach 2 + 1
+        Assert.Equal("Fine bow", SwapFor(() => Plugin.SwapDistance.Value = 0f, distance: 3.6f));   // reach 2 + 1
         Assert.Equal("Iron mace", MoveTo(3.4f));
         Assert.Equal("Staff of embers", SwapFor(EquipStaff));
         Assert.Equal("Iron mace", SwapFor(() => { EquipStaff(); Plugin.IncludeStaffs.Value = true; }));
@@ -51,8 +51,9 @@ public class SecondHandTests
         SwapFor();
         MoveTo(20f, 1f);
         MoveTo(3f);
-        Assert.Equal("Iron mace", MoveTo(20f, 1.4f));
-        Assert.Equal("Fine bow", MoveTo(20f, 0.2f));
+        Scene.Creature.m_health = 0f;
+        Assert.Equal("Iron mace", MoveTo(3f, 1.4f));
+        Assert.Equal("Fine bow", MoveTo(3f, 0.2f));
     }
 
     [Fact]
@@ -100,6 +101,8 @@ public class SecondHandTests
         MoveTo(20f, 3.5f);
         MoveTo(3f);
         Assert.False(line.gameObject.activeSelf);
+        SwapFor(() => Plugin.PreferredWeapon.Value = "SwordBronze");
+        Assert.Equal("Steel, now. The Bronze sword.", Scene.Line.text);
         SwapFor(() => Plugin.ShowRemarks.Value = false);
         Assert.Null(Scene.Line);
     }
