@@ -106,17 +106,17 @@ internal static class HudText
                 guiScale = 1f;
             }
 
-            float f = Mathf.Min(Screen.width / ReferenceWidth, Screen.height / ReferenceHeight)
-                      * guiScale * Plugin.TextScale.Value;
-            if (Mathf.Abs(Scaler.scaleFactor - f) > 0.0001f)
+            float factor = Mathf.Min(Screen.width / ReferenceWidth, Screen.height / ReferenceHeight)
+                           * guiScale * Plugin.TextScale.Value;
+            if (Mathf.Abs(Scaler.scaleFactor - factor) > 0.0001f)
             {
-                Scaler.scaleFactor = f;
+                Scaler.scaleFactor = factor;
             }
 
-            if (Plugin.DebugLog.Value && Mathf.Abs(_logged - f) > 0.0001f)
+            if (Plugin.DebugLog.Value && Mathf.Abs(_logged - factor) > 0.0001f)
             {
-                _logged = f;
-                Plugin.Log.LogInfo($"Text scale {f:0.###}: screen {Screen.width}x{Screen.height}, " +
+                _logged = factor;
+                Plugin.Log.LogInfo($"Text scale {factor:0.###}: screen {Screen.width}x{Screen.height}, " +
                                    $"game GUI scale {guiScale:0.##}, TextScale {Plugin.TextScale.Value:0.##}.");
             }
         }
